@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Clients.EvoKitchen.Models;
+using RestSharp;
+
+namespace Clients.EvoKitchen.Interfaces
+{
+	public interface IOrderClient
+	{
+		RestResponse SendOrders(List<OrderModel> orders);
+	}
+}

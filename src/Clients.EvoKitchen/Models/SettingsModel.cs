@@ -1,0 +1,7 @@
+namespace Clients.EvoKitchen.Models
+{
+	public class SettingsModel
+	{
+		public bool UpdateMenuEnabled { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace Plugin.App.Enums
+{
+	public enum PointStatus
+	{
+		Unconfigured,
+		Normal,
+		Stopped,
+		Boosted
+	}
+}

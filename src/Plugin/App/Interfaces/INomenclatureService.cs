@@ -1,0 +1,8 @@
+namespace Plugin.App.Interfaces
+{
+	public interface INomenclatureService
+	{
+		bool TrySendCategories();
+		bool TrySendItems();
+	}
+}
