@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -59,6 +60,15 @@ namespace Plugin.App.Tests
 			for (var i = 0; i < 100 && !ServerOutput.ToString().Contains(line); i++)
 				Thread.Sleep(50);
 			return ServerOutput.ToString().Contains(line);
+		}
+
+		public static Product Product(int id, string name) => new Product { Id = new Guid(id, 0, 0, new byte[8]), Name = name };
+
+		public static T Order<T>(int number, int revision, params Product[] products) where T : Order, new()
+		{
+			var order = new T { Id = Guid.NewGuid(), Number = number, Revision = revision, ResultSum = 100 };
+			order.ProductItems.AddRange(products.Select(x => new ProductItem { Product = x }));
+			return order;
 		}
 
 		public void Dispose()
