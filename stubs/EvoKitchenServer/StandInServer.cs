@@ -85,17 +85,17 @@ public sealed class StandInServer : IDisposable
                     answer = new { UpdateMenuEnabled = _updateMenuEnabled };
                     break;
                 case "/api/pause":
-                    point.PausedUntil = now.AddMinutes(body.GetProperty("minutes").GetInt32());
-                    Print(token, $"paused for {body.GetProperty("minutes")} min");
+                    point.PausedUntil = now.AddMinutes(body.GetProperty("Minutes").GetInt32());
+                    Print(token, $"paused for {body.GetProperty("Minutes")} min");
                     break;
                 case "/api/resume":
                     point.PausedUntil = default;
                     Print(token, "resumed");
                     break;
                 case "/api/boost":
-                    point.BoostedUntil = now.AddMinutes(body.GetProperty("minutes").GetInt32());
-                    point.BoostRatio = body.GetProperty("ratio").GetDouble();
-                    Print(token, $"boosted for {body.GetProperty("minutes")} min, ratio {point.BoostRatio}");
+                    point.BoostedUntil = now.AddMinutes(body.GetProperty("Minutes").GetInt32());
+                    point.BoostRatio = body.GetProperty("Ratio").GetDouble();
+                    Print(token, $"boosted for {body.GetProperty("Minutes")} min, ratio {point.BoostRatio}");
                     break;
                 case "/api/unboost":
                     point.BoostedUntil = default;
@@ -106,12 +106,12 @@ public sealed class StandInServer : IDisposable
                     break;
                 case "/api/orders":
                     foreach (var order in body.EnumerateArray())
-                        Print(token, $"order {order.GetProperty("number")}, revision {order.GetProperty("revision")}, {order.GetProperty("status")}, {order.GetProperty("items").GetArrayLength()} item(s)");
+                        Print(token, $"order {order.GetProperty("Number")}, revision {order.GetProperty("Revision")}, {order.GetProperty("Status")}, {order.GetProperty("Items").GetArrayLength()} item(s)");
                     break;
                 case "/api/categories":
                 case "/api/items":
                     foreach (var entry in body.EnumerateArray())
-                        Print(token, $"{(context.Request.Url.AbsolutePath == "/api/items" ? "item" : "category")} {entry.GetProperty("name")}");
+                        Print(token, $"{(context.Request.Url.AbsolutePath == "/api/items" ? "item" : "category")} {entry.GetProperty("Name")}");
                     break;
                 default:
                     Answer(context, HttpStatusCode.NotFound, null);
@@ -133,7 +133,7 @@ public sealed class StandInServer : IDisposable
         context.Response.StatusCode = (int)status;
         if (answer != null)
         {
-            var bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer, JsonSerializerOptions.Web));
+            var bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer));
             context.Response.ContentType = "application/json";
             context.Response.OutputStream.Write(bytes);
         }

@@ -20,40 +20,37 @@ namespace Clients.EvoKitchen.Imstances
 			_config = evoKitchenConfig;
 		}
 
-		public RestResponse<PointStatusModel> GetStatus() => Execute<PointStatusModel>(new RestRequest("api/status"));
+		public IRestResponse<PointStatusModel> GetStatus() => Execute<PointStatusModel>(new RestRequest("api/status"));
 
-		public RestResponse Pause(int minutes) => Post("api/pause", new { minutes });
+		public IRestResponse Pause(int minutes) => Post("api/pause", new { Minutes = minutes });
 
-		public RestResponse Resume() => Post("api/resume", new { });
+		public IRestResponse Resume() => Post("api/resume", new { });
 
-		public RestResponse Boost(int minutes, float ratio) => Post("api/boost", new { minutes, ratio });
+		public IRestResponse Boost(int minutes, float ratio) => Post("api/boost", new { Minutes = minutes, Ratio = ratio });
 
-		public RestResponse UnBoost() => Post("api/unboost", new { });
+		public IRestResponse UnBoost() => Post("api/unboost", new { });
 
-		public RestResponse SendPing() => Post("api/ping", new { });
+		public IRestResponse SendPing() => Post("api/ping", new { });
 
-		public RestResponse<SettingsModel> GetSettings() => Execute<SettingsModel>(new RestRequest("api/settings"));
+		public IRestResponse<SettingsModel> GetSettings() => Execute<SettingsModel>(new RestRequest("api/settings"));
 
-		public RestResponse SendOrders(List<OrderModel> orders) => Post("api/orders", orders);
+		public IRestResponse SendOrders(List<OrderModel> orders) => Post("api/orders", orders);
 
-		public RestResponse SendCategories(List<CategoryModel> categories) => Post("api/categories", categories);
+		public IRestResponse SendCategories(List<CategoryModel> categories) => Post("api/categories", categories);
 
-		public RestResponse SendItems(List<ItemModel> items) => Post("api/items", items);
+		public IRestResponse SendItems(List<ItemModel> items) => Post("api/items", items);
 
-		private RestResponse Post(string resource, object body)
+		private IRestResponse Post(string resource, object body)
 		{
-			return Execute<object>(new RestRequest(resource, Method.Post).AddJsonBody(body));
+			return Execute<object>(new RestRequest(resource, Method.POST).AddJsonBody(body));
 		}
 
-		private RestResponse<T> Execute<T>(RestRequest request)
+		private IRestResponse<T> Execute<T>(IRestRequest request)
 		{
 			if (string.IsNullOrWhiteSpace(_config.Server))
 				throw new ServerNotConfiguredException();
-			using (var client = new RestClient(_config.Server))
-			{
-				request.AddHeader(TokenHeader, _config.Token ?? string.Empty);
-				return client.Execute<T>(request);
-			}
+			request.AddHeader(TokenHeader, _config.Token ?? string.Empty);
+			return new RestClient(_config.Server).Execute<T>(request);
 		}
 	}
 }

@@ -5,10 +5,10 @@ namespace Clients.EvoKitchen.Interfaces
 {
 	public interface IControlClient
 	{
-		RestResponse<PointStatusModel> GetStatus();
-		RestResponse Pause(int minutes);
-		RestResponse Resume();
-		RestResponse Boost(int minutes, float ratio);
-		RestResponse UnBoost();
+		IRestResponse<PointStatusModel> GetStatus();
+		IRestResponse Pause(int minutes);
+		IRestResponse Resume();
+		IRestResponse Boost(int minutes, float ratio);
+		IRestResponse UnBoost();
 	}
 }

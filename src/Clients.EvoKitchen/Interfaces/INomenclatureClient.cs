@@ -6,7 +6,7 @@ namespace Clients.EvoKitchen.Interfaces
 {
 	public interface INomenclatureClient
 	{
-		RestResponse SendCategories(List<CategoryModel> categories);
-		RestResponse SendItems(List<ItemModel> items);
+		IRestResponse SendCategories(List<CategoryModel> categories);
+		IRestResponse SendItems(List<ItemModel> items);
 	}
 }

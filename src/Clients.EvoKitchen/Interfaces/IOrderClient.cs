@@ -6,6 +6,6 @@ namespace Clients.EvoKitchen.Interfaces
 {
 	public interface IOrderClient
 	{
-		RestResponse SendOrders(List<OrderModel> orders);
+		IRestResponse SendOrders(List<OrderModel> orders);
 	}
 }

@@ -4,6 +4,6 @@ namespace Clients.EvoKitchen.Interfaces
 {
 	public interface IPingClient
 	{
-		RestResponse SendPing();
+		IRestResponse SendPing();
 	}
 }

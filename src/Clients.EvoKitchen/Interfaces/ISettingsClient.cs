@@ -5,6 +5,6 @@ namespace Clients.EvoKitchen.Interfaces
 {
 	public interface ISettingsClient
 	{
-		RestResponse<SettingsModel> GetSettings();
+		IRestResponse<SettingsModel> GetSettings();
 	}
 }

@@ -22,7 +22,7 @@ using RestSharp;
 using System.Net;
 using Resto.Front.Api.Data.Assortment;
 using System.Windows.Threading;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Plugin.Sdk.Wpf;
 using Plugin.Sdk.Wpf.Interfaces;
 using Plugin.Sdk.Wpf.ViewModels;
@@ -32,7 +32,7 @@ using Autofac;
 
 namespace Plugin.App.Wpf.ViewModels
 {
-    public class EvoKitchenConfiguratorViewModel : ReactiveObject, IRoutableViewModel
+    public partial class EvoKitchenConfiguratorViewModel : ReactiveObject, IRoutableViewModel
     {
         CompositeDisposable _disposables;
         IOperationService _operationService;
@@ -48,36 +48,36 @@ namespace Plugin.App.Wpf.ViewModels
 
         #region Публичные поля
 
-        [Reactive] public string Server { get; set; }
-        [Reactive] public int StopHours { get;  set; }
-        [Reactive] public bool IsStopped { get; set; }
-        [Reactive] public int BoostHours { get; set; }
-        [Reactive] public float BoostRatio { get; set; }
-        [Reactive] public bool IsBoosted { get; set; }
-        [Reactive] public bool IsConfigurated { get; set; }
-        [Reactive] public string StopTime { get; set; }
-        [Reactive] public string BoostTime { get; set; }
+        [Reactive] public partial string Server { get; set; }
+        [Reactive] public partial int StopHours { get;  set; }
+        [Reactive] public partial bool IsStopped { get; set; }
+        [Reactive] public partial int BoostHours { get; set; }
+        [Reactive] public partial float BoostRatio { get; set; }
+        [Reactive] public partial bool IsBoosted { get; set; }
+        [Reactive] public partial bool IsConfigurated { get; set; }
+        [Reactive] public partial string StopTime { get; set; }
+        [Reactive] public partial string BoostTime { get; set; }
 
-        [Reactive] public bool IsWaiting { get; set; }
+        [Reactive] public partial bool IsWaiting { get; set; }
 
         public IObservable<bool> CanSaveConfigObservable { get; }
 
-        [Reactive] public bool AutomaticCookingEnabled { get; set; }
-        [Reactive] public bool LocalDurationEnabled { get; set; }
-        [Reactive] public int LocalDuration { get; set; }
+        [Reactive] public partial bool AutomaticCookingEnabled { get; set; }
+        [Reactive] public partial bool LocalDurationEnabled { get; set; }
+        [Reactive] public partial int LocalDuration { get; set; }
 
-        [Reactive] public bool WindowActive { get; set; }
+        [Reactive] public partial bool WindowActive { get; set; }
 
-        [Reactive] public string SourceForCooking { get; set; }
-        [Reactive] public ObservableCollection<string> SourceForCookingList { get; set; }
+        [Reactive] public partial string SourceForCooking { get; set; }
+        [Reactive] public partial ObservableCollection<string> SourceForCookingList { get; set; }
 
         #region Группы продуктов
-        [Reactive] public string GroupSearchStr { get; set; }
-        [Reactive] public SourceList<ProductGroupCheckboxModel> ProductGroupList { get; set; }
-        [Reactive] public IObservableCollection<ProductGroupCheckboxModel> ProductGroupListBindable { get; set; }
+        [Reactive] public partial string GroupSearchStr { get; set; }
+        [Reactive] public partial SourceList<ProductGroupCheckboxModel> ProductGroupList { get; set; }
+        [Reactive] public partial IObservableCollection<ProductGroupCheckboxModel> ProductGroupListBindable { get; set; }
         #endregion
 
-        [Reactive] public bool IsUpdatingFromServer { get; set; }
+        [Reactive] public partial bool IsUpdatingFromServer { get; set; }
 
         #endregion
 
@@ -426,7 +426,7 @@ namespace Plugin.App.Wpf.ViewModels
                     IsBoosted = true;
                     IsStopped = false;
                 }
-                else if(status == PointStatus.Paused)
+                else if(status == PointStatus.Stopped)
                 {
                     BoostHours = 0;
                     StopHours = (Int32)Math.Ceiling(remaining_duration / 60d);

@@ -100,7 +100,14 @@ namespace Resto.Front.Api.Host
 		{
 			PluginsMenu[caption] = callback;
 			Print($"Plug-ins menu: {caption}");
-			return null;
+			return new MenuButton(() => PluginsMenu.Remove(caption));
+		}
+
+		private sealed class MenuButton : IDisposable
+		{
+			private readonly Action _remove;
+			public MenuButton(Action remove) => _remove = remove;
+			public void Dispose() => _remove();
 		}
 
 		private void Changed(Order order, string what)

@@ -10,7 +10,7 @@ namespace Plugin.App.Helpers
 		/// <summary>
 		/// Sends through the client; true only when the server answers OK, else false, logged.
 		/// </summary>
-		public static bool TrySend(string what, Func<RestResponse> send, ILogger logger)
+		public static bool TrySend(string what, Func<IRestResponse> send, ILogger logger)
 		{
 			try
 			{

@@ -6,7 +6,6 @@ namespace Plugin.App.Wpf.Views
     using Plugin.Sdk.Wpf.Converters;
     using Plugin.Sdk.Wpf.Services;
     using ReactiveUI;
-    using ReactiveUI.Fody.Helpers;
     using Splat;
     using System;
     using System.Diagnostics.CodeAnalysis;
