@@ -31,6 +31,21 @@ namespace Plugin.App.Tests
 		}
 
 		[Fact]
+		public void FirstOrderIsSentWhenThePluginStartedWithoutOrders()
+		{
+			var state = new HostState();
+			using (var run = new PluginRun(state))
+			{
+				var worker = run.Resolve<OrderSendWorker>();
+				worker.Elapsed();
+				state.Orders.Add(PluginRun.Order<Order>(1, 1, Pizza));
+				worker.Elapsed();
+
+				Assert.Contains("[point-1] order 1, revision 1, New, 1 item(s)", run.ServerOutput.ToString());
+			}
+		}
+
+		[Fact]
 		public void DeliveryOrderIsHeldBackUntilItsDurationMatchesExternalData()
 		{
 			var state = new HostState();

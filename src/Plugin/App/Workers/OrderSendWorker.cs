@@ -29,14 +29,14 @@ namespace Plugin.App.Workers
         {
             _operationService = operationService;
             _stackedOrders = new List<IOrder>();
-            _revision = 0;
+            _revision = -1;
 			Start();
         }
 
         public override void Elapsed()
         {
             //get the last revision
-            if (_revision == 0)
+            if (_revision == -1)
             {
                 _revision = GetLatestRevision();
                 return;
@@ -157,6 +157,7 @@ namespace Plugin.App.Workers
                 {
                     Logger.Error(e, "[{WorkerName}] While getting the latest revision, an unexpected error occurred.: {ErrorMessage}",
                         nameof(OrderSendWorker), e.Message);
+                    revision = -1;
                 }
 
                 return revision;
