@@ -9,6 +9,7 @@ using Plugin.Sdk.Attributes;
 using Plugin.Sdk.Interfaces;
 using Plugin.Sdk.Services;
 using Resto.Front.Api;
+using Resto.Front.Api.Data.Brd;
 using Resto.Front.Api.Data.Organization;
 using Serilog;
 using ILogger = Serilog.ILogger;
@@ -45,7 +46,7 @@ namespace Plugin.App.Workers
 			if (config.AutomaticCookingEnabled ?? true)
 			{
 				var ordersToCook = _operationService.GetDeliveryOrders()
-					.Where(item => item.ResultSum > 0 && item.DeliveryStatus < global::Resto.Front.Api.Data.Brd.DeliveryStatus.Delivered)
+					.Where(item => item.ResultSum > 0 && item.DeliveryStatus < DeliveryStatus.Delivered)
 					.Where(item => item.Items.Any(x => x.PrintTime == null))
 					.Where(item => config.SourcesForCooking.Any(source => source.Equals(item.OriginName, StringComparison.OrdinalIgnoreCase)))
 					.Where(item => item.OrderType.OrderServiceType == OrderServiceTypes.DeliveryCourier || item.ExpectedDeliverTime.AddSeconds(-1 * item.Duration?.TotalSeconds ?? 0) < DateTime.Now);

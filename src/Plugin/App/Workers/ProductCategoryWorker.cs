@@ -6,6 +6,7 @@ using Plugin.Sdk.Attributes;
 using Plugin.Sdk.Extensions;
 using Plugin.Sdk.Interfaces;
 using Resto.Front.Api;
+using Resto.Front.Api.Data.Brd;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Security;
 using Resto.Front.Api.Exceptions;
@@ -36,7 +37,7 @@ namespace Plugin.App.Workers
 		public override void Elapsed()
 		{
 			var deliveryOrders = _operationService.GetDeliveryOrders()
-				.Where(x => x.DeliveryStatus == global::Resto.Front.Api.Data.Brd.DeliveryStatus.NotConfirmed);
+				.Where(x => x.DeliveryStatus == DeliveryStatus.NotConfirmed);
 
 			foreach (IDeliveryOrder o in deliveryOrders)
 			{
