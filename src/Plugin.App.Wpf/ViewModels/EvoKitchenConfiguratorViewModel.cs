@@ -90,19 +90,19 @@ namespace Plugin.App.Wpf.ViewModels
         public IScreen HostScreen { get; }
         public IViewManager ViewManager { get; }
 
-        public ReactiveUI.ReactiveCommand<Unit, Unit> UpdateStatusCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> StartStopTimeCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> CancelStopTimeCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> StartBoostTimeCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> CancelBoostTimeCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> LoadConfigCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> SaveConfigCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> ShowAutomaticCookingInfoCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> ShowLocalDurationInfoCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> CloseCommand => ReactiveUI.ReactiveCommand.Create(() => (HostScreen as AppRouterScreen).View.Close());
+        public ReactiveCommand<Unit, Unit> UpdateStatusCommand { get; }
+        public ReactiveCommand<Unit, Unit> StartStopTimeCommand { get; }
+        public ReactiveCommand<Unit, Unit> CancelStopTimeCommand { get; }
+        public ReactiveCommand<Unit, Unit> StartBoostTimeCommand { get; }
+        public ReactiveCommand<Unit, Unit> CancelBoostTimeCommand { get; }
+        public ReactiveCommand<Unit, Unit> LoadConfigCommand { get; }
+        public ReactiveCommand<Unit, Unit> SaveConfigCommand { get; }
+        public ReactiveCommand<Unit, Unit> ShowAutomaticCookingInfoCommand { get; }
+        public ReactiveCommand<Unit, Unit> ShowLocalDurationInfoCommand { get; }
+        public ReactiveCommand<Unit, Unit> CloseCommand => ReactiveCommand.Create(() => (HostScreen as AppRouterScreen).View.Close());
 
-        public ReactiveUI.ReactiveCommand<string, Unit> RemoveSourceCommand { get; }
-        public ReactiveUI.ReactiveCommand<Unit, Unit> AddSourceCommand { get; }
+        public ReactiveCommand<string, Unit> RemoveSourceCommand { get; }
+        public ReactiveCommand<Unit, Unit> AddSourceCommand { get; }
 
         public EvoKitchenConfiguratorViewModel(ILogger logger, IOperationService operationService, BaseConfigurationService<EvoKitchenConfig> configurationService, IScreen screen, IControlService controlService, IDialogService dialogService, IViewManager viewManager)
         {
