@@ -15,7 +15,7 @@ namespace Plugin.App.Workers
     {
         private readonly INomenclatureService _nomenclatureService;
 
-        public NomenclatureSendWorker(INomenclatureService nomenclatureService, ILogger logger) : base("PingWorker",
+        public NomenclatureSendWorker(INomenclatureService nomenclatureService, ILogger logger) : base("NomenclatureSendWorker",
             TimeSpan.FromHours(12), false, logger)
         {
             _nomenclatureService = nomenclatureService;

@@ -26,7 +26,7 @@ namespace Plugin.App.Workers
 			IOperationService operationService,
 			ICategoryFinderService categoryFinderService,
 			ICredentials credentials) 
-			: base("CookingWorker", TimeSpan.FromSeconds(30), false, logger)
+			: base("ProductCategoryWorker", TimeSpan.FromSeconds(30), false, logger)
 		{
 			_operationService = operationService;
 			_categoryFinderService = categoryFinderService;
